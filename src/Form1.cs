@@ -1,0 +1,12 @@
+using System.Windows.Forms;
+
+namespace NorroRel
+{
+    public partial class Form1 : System.Windows.Forms.Form
+    {
+        public Form1()
+        {
+            InitializeComponent();
+        }
+    }
+}
