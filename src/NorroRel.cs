@@ -87,6 +87,8 @@ namespace NorroRel
             Discord.MessageReceived += async (s, e) =>
             {
                 await OnChat(s,e);
+                await FilterChat(e);
+                await DoctorHooplaChat(s, e);
             };
 
             var commands = Discord.GetService<CommandService>();
