@@ -54,7 +54,7 @@ namespace Discord
 
     public class Message
     {
-        internal Channel Channel;
+        internal readonly Channel Channel;
 
         public string Text { get; private set; }
         public User User { get; }
