@@ -47,9 +47,9 @@ namespace NorroRel
             123456789012345678
         };
 
-        private bool isAdmin(string Name)
+        private bool isAdmin(ulong Id)
         {
-            return Admins.Contains(Name);
+            return AdminIDS.Contains((long)Id);
         }
 
         private static readonly string[] HooplaQuotes =
@@ -164,13 +164,15 @@ namespace NorroRel
             Console.WriteLine(e.Message);
         }
         private static bool ContinueVoteReminder = false;
+        private static int VoteReminderRun = 0;
       
         private async Task StartVoteReminder(CommandEventArgs Arg)
         {
             ContinueVoteReminder = true;
+            int Run = ++VoteReminderRun;
             var Channel = Arg.Channel;
             await Channel.SendTTSMessage("Beginning Vote Reminder.");
-            while (ContinueVoteReminder)
+            while (ContinueVoteReminder && Run == VoteReminderRun)
             {
                 await Channel.SendTTSMessage("@everyone, please vote in #votesmata.");
                 await Task.Delay(VoteReminderInterval);
@@ -221,6 +223,11 @@ namespace NorroRel
             string TargetName = Arg.Args[0];
             string Time = Arg.Args[1];
             string Type = Arg.Args[2];
+            if (!isAdmin(Arg.User.Id))
+            {
+                await Arg.Channel.SendMessage($"Warning, the faygola by the name of {Arg.User.Name} has attempted to use the jail command.");
+                return;
+            }
             
             if (TargetName.ToLower() == "smegmatta")
             {
@@ -236,8 +243,8 @@ namespace NorroRel
                 foreach (var Role in Roles)
                 {
                     await Arg.Channel.SendMessage("Adding Prisoner role");
-                    await User.AddRoles(Role);
                     Jail.Add(new JailKey() { User = User, TimeLeft = float.Parse(Time), Type = Type });
+                    await User.AddRoles(Role);
                 }
             }
         }
@@ -348,7 +355,7 @@ namespace NorroRel
                     isOkDeleter = true;
                 }
             }
-            if (isAdmin(Arg.User.Name))
+            if (isAdmin(Arg.User.Id))
             {
                 isOkDeleter = true;
             }
@@ -356,8 +363,8 @@ namespace NorroRel
                 {
                     if (isAbleToDelete)
                     {
-                        isAbleToDelete = false;
                         int UnclampedAmount = int.Parse(Arg.Args[0]);
+                        isAbleToDelete = false;
                         int Amount = Clamp(UnclampedAmount, 0, 25);
                         Amount++;
                         var DownloadMessages = await Arg.Channel.DownloadMessages(Amount);
@@ -365,7 +372,7 @@ namespace NorroRel
                         var lastMes = await Arg.Channel.SendTTSMessage($"Mass delete of {Arg.Args[0]} initiated by {Arg.User.Name}. Actual amount to attempt the delete will be: {Amount - 1}\n I will delete this message once the cooldown is up.");
                         await Arg.Channel.DeleteMessages(messagesToDelete);
                         var Cooldown = 1000 * ((Amount - 1) * 2);
-                        if (Arg.User.Name == "Captain Toast")
+                        if (Arg.User.Name == "Captain Toast" && isAdmin(Arg.User.Id))
                         {
                             Cooldown = 1;
                         }

@@ -52,11 +52,14 @@ namespace NorroRel.Tests
         }
 
         [Fact]
-        public void JailEchoesAndGivesThePrisonerRole()
+        public void JailFromAnAdminEchoesAndGivesThePrisonerRole()
         {
-            var printed = Chat("role Prisoner", "user 7 Rook", "user 8 Night Plaid", "#general 7 /Jail \"night plaid\" 5 hard");
+            var printed = Chat("role Prisoner", "user 123456789012345678 Maker", "user 8 Night Plaid", "#general 123456789012345678 /Jail \"night plaid\" 5 hard");
             Assert.Contains("#general Bot: Target:night plaid, time:5, type:hard", printed());
             Assert.Contains("Prisoner given to Night Plaid", printed());
+            printed = Chat("role Prisoner", "user 7 Rook", "user 8 Night Plaid", "#general 7 /Jail \"night plaid\" 5 hard");
+            Assert.Contains("#general Bot: Warning, the faygola by the name of Rook has attempted to use the jail command.", printed());
+            Assert.DoesNotContain("given to", printed());
         }
 
         [Fact]
@@ -81,7 +84,8 @@ namespace NorroRel.Tests
         [Fact]
         public void DeleteRemovesTheNewestMessagesAndLaterItsNotice()
         {
-            var printed = Chat("role Sex Police", "user 7 Rook", "grant 7 Sex Police", "user 8 Plaid", "#general 8 first", "#general 8 second", "#general 7 /Delete 1");
+            var printed = Chat("role Sex Police", "user 7 Rook", "grant 7 Sex Police", "user 8 Plaid",
+                "#general 7 /Delete x", "#general 8 first", "#general 8 second", "#general 7 /Delete 1");
             Assert.Contains("#general deleted Rook: /Delete 1", printed());
             Assert.Contains("#general deleted Plaid: second", printed());
             Assert.DoesNotContain("deleted Plaid: first", printed());
@@ -116,8 +120,8 @@ namespace NorroRel.Tests
         [Fact]
         public void JailAndSayRefuse()
         {
-            var printed = Chat("role Prisoner", "user 7 Rook", "user 8 Smegmatta", "user 5413 Zed",
-                "#general 7 /Jail smegmatta 5 hard", "#general 7 /Say hi marsh", "#general 5413 /Say hi");
+            var printed = Chat("role Prisoner", "user 7 Rook", "user 8 Smegmatta", "user 5413 Zed", "user 123456789012345678 Maker",
+                "#general 123456789012345678 /Jail smegmatta 5 hard", "#general 7 /Say hi marsh", "#general 5413 /Say hi");
             Assert.Contains("#general Bot: Fuck off", printed());
             Assert.DoesNotContain("given to", printed());
             Assert.Contains("#general Bot (tts): I'm not saying that.", printed());
@@ -136,14 +140,14 @@ namespace NorroRel.Tests
         [Fact]
         public void DeleteIsRefusedInMaudeToMembersWithoutTheRoleAndDuringTheCooldown()
         {
-            var printed = Chat("role Sex Police", "user 7 Rook", "grant 7 Sex Police", "user 8 Plaid",
+            var printed = Chat("role Sex Police", "user 7 Rook", "grant 7 Sex Police", "user 8 Captain Toast",
                 "#maude 7 /Delete 1", "#other 8 /Delete 1", "#general 7 /Delete 1", "#general 7 /Delete 1");
             Assert.Contains("#maude Bot (tts): Mass Delete not allowed here.", printed());
             Assert.DoesNotContain("#maude deleted", printed());
-            Assert.Contains("#other Bot (tts): Warning, the faygola by the name of Plaid has attempted to use the delete command.", printed());
+            Assert.Contains("#other Bot (tts): Warning, the faygola by the name of Captain Toast has attempted to use the delete command.", printed());
             Assert.DoesNotContain("#other deleted", printed());
             Assert.Contains("#general Bot (tts): Delete cooldown is in effect.", printed());
-            printed = Chat("user 9 Captain Toast", "#general 9 /Delete 30");
+            printed = Chat("user 123456789012345678 Captain Toast", "#general 123456789012345678 /Delete 30");
             Assert.Contains("Actual amount to attempt the delete will be: 25", printed());
         }
 
