@@ -281,7 +281,7 @@ namespace NorroRel
         return value;
     }
 
-        private async Task OnChat(object Object, MessageEventArgs Arg)
+        private async Task OnChat(object Sender, MessageEventArgs Arg)
         {
             if(Arg.Message.Text.Contains("/tts"))
             {
@@ -289,7 +289,7 @@ namespace NorroRel
             }
         }
 
-        private async Task DoctorHooplaChat(object Object, MessageEventArgs Arg)
+        private async Task DoctorHooplaChat(object Sender, MessageEventArgs Arg)
         {
             if(Arg.User.Name == DoctorWhouresName)
             {
@@ -348,9 +348,9 @@ namespace NorroRel
                 return;
             }
             bool isOkDeleter = false;
-            foreach (var Roles in Arg.Server.FindRoles("Sex Police"))
+            foreach (var Role in Arg.Server.FindRoles("Sex Police"))
             {
-                if (Arg.Message.User.HasRole(Roles))
+                if (Arg.Message.User.HasRole(Role))
                 {
                     isOkDeleter = true;
                 }
@@ -367,8 +367,7 @@ namespace NorroRel
                         isAbleToDelete = false;
                         int Amount = Clamp(UnclampedAmount, 0, 25);
                         Amount++;
-                        var DownloadMessages = await Arg.Channel.DownloadMessages(Amount);
-                        Message[] messagesToDelete = DownloadMessages;
+                        var messagesToDelete = await Arg.Channel.DownloadMessages(Amount);
                         var lastMes = await Arg.Channel.SendTTSMessage($"Mass delete of {Arg.Args[0]} initiated by {Arg.User.Name}. Actual amount to attempt the delete will be: {Amount - 1}\n I will delete this message once the cooldown is up.");
                         await Arg.Channel.DeleteMessages(messagesToDelete);
                         var Cooldown = 1000 * ((Amount - 1) * 2);
