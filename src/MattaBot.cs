@@ -70,17 +70,17 @@ namespace NorroRel
             }
       
             await Args.Message.Delete();
-            var y = await Args.Channel.SendMessage($"Uploading matta...");
+            var uploadingMessage = await Args.Channel.SendMessage($"Uploading matta...");
             string TrueKey = Args.Args[0].ToLower();
-            await y.Delete();
+            await uploadingMessage.Delete();
             if (!ImageMap.ContainsKey(TrueKey))
             {
                 
                 var noMatta = await Args.Channel.SendMessage("No matta of that kind exists!");
                 await Task.Delay(2500);
                 var ChannelUsers = Args.Channel.Users.ToArray();
-                int Random = Rand.Next(0, ChannelUsers.Length);
-                await noMatta.Edit($":heart: {ChannelUsers[Random].Mention}  :heart: ");
+                int RandomIndex = Rand.Next(0, ChannelUsers.Length);
+                await noMatta.Edit($":heart: {ChannelUsers[RandomIndex].Mention}  :heart: ");
                 await Task.Delay(550);
                 await noMatta.Delete();
                 return;
